@@ -96,9 +96,11 @@ class Program
             // from the extension of outputPath, which is why that path swaps .gh and .ghx.
             if (archive.ReadFromFile(inputPath))
             {
-                // The boolean result of WriteToFile is not checked, so this path is returned and
-                // success is reported even if the write returns false.
-                archive.WriteToFile(outputPath, true, true);
+                if (!archive.WriteToFile(outputPath, true, true))
+                {
+                    Console.WriteLine("Failed to write output file.");
+                    return null;
+                }
                 return outputPath;
             }
             else
