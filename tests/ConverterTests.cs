@@ -8,8 +8,9 @@ using Xunit;
 public class ConverterTests
 {
     private const string Sample =
-        "<Archive name=\"Root\"><chunk name=\"Definition\"><items count=\"2\">" +
+        "<Archive name=\"Root\"><chunk name=\"Definition\"><items count=\"3\">" +
         "<item name=\"Name\" type_name=\"gh_string\">Test</item><item name=\"Count\">3</item>" +
+        "<item name=\"Separator\" type_name=\"gh_string\"> </item>" +
         "</items></chunk></Archive>";
 
     private readonly string folder = Directory.CreateTempSubdirectory().FullName;
@@ -50,6 +51,7 @@ public class ConverterTests
         File.Delete(ghx);
         Assert.Contains("Conversion successful!", Run(gh));
         Assert.True(XNode.DeepEquals(XDocument.Parse(Sample), XDocument.Load(ghx)));
+        Assert.Contains("<item name=\"Separator\" type_name=\"gh_string\"> </item>", File.ReadAllText(ghx));
     }
 
     [Fact]

@@ -47,7 +47,7 @@ namespace GH_IO.Serialization
             {
                 using (stream)
                 {
-                    return XDocument.Load(stream);
+                    return XDocument.Load(stream, LoadOptions.PreserveWhitespace);
                 }
             }
             catch (Exception ex) when (ex is XmlException || ex is InvalidDataException)
